@@ -15,6 +15,12 @@ public partial class EjournalReport_EjGenInvoiceFile : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Session["StaffID"] == null)
+        {
+            Response.StatusCode = 403;
+            Response.End();
+        }
+
         int shopId;
         int.TryParse(Request.QueryString["shopId"], out shopId);
         string date1 = Request.QueryString["reGenDate"];

@@ -24,7 +24,13 @@ public partial class EjournalReport_ReGenPDF : System.Web.UI.Page
     protected void Page_Load(object sender, EventArgs e)
     {
         if (Session["StaffID"] == null)
-            Session["StaffID"] = 1;
+            Session["StaffID"] = System.Configuration.ConfigurationManager.AppSettings["DefaultStaffID"];
+
+        if (Session["StaffID"] == null)
+        {
+            Response.StatusCode = 403;
+            Response.End();
+        }
 
         if (Session["LangID"] == null)
             Session["LangID"] = 2;
@@ -247,7 +253,8 @@ public partial class EjournalReport_ReGenPDF : System.Web.UI.Page
         }
 
         // Check valid date select
-        if (DateTime.Compare(DateTime.Parse(date1), DateTime.Parse(date2)) <= 0)
+        DateTime from, to;
+        if (DateTime.TryParse(date1, out from) && DateTime.TryParse(date2, out to) && DateTime.Compare(from, to) <= 0)
         {
             lbError.Text = "";
 

@@ -240,7 +240,7 @@ public partial class EjournalReport_ReGenPDF : System.Web.UI.Page
         }
         else
         {
-            date1 = Request.Form["year1"] + '-' + string.Format("{0:00}", Convert.ToInt16(Request.Form["month1"])) + '-' + string.Format("{0:00}", Convert.ToInt16(1));
+            date1 = Request.Form["year1"] + '-' + string.Format("{0:00}", Convert.ToInt16(Request.Form["month1"])) + '-' + string.Format("{0:00}", 1);
         }
 
         if (Request.Form["day2"].ToString() != "")
@@ -249,7 +249,7 @@ public partial class EjournalReport_ReGenPDF : System.Web.UI.Page
         }
         else
         {
-            date2 = Request.Form["year2"] + '-' + string.Format("{0:00}", Convert.ToInt16(Request.Form["month2"])) + '-' + string.Format("{0:00}", Convert.ToInt16(1));
+            date2 = Request.Form["year2"] + '-' + string.Format("{0:00}", Convert.ToInt16(Request.Form["month2"])) + '-' + string.Format("{0:00}", 1);
         }
 
         // Check valid date select

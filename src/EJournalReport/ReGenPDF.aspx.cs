@@ -196,10 +196,10 @@ public partial class EjournalReport_ReGenPDF : System.Web.UI.Page
         }
     }
 
-    private int calSetDate(int date)
+    private int calSetDate(int year)
     {
         int setYear = System.DateTime.Now.Year;
-        int sumYear = 8 + (date - setYear);
+        int sumYear = 8 + (year - setYear);
         return sumYear;
     }
 
